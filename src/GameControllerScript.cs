@@ -106,6 +106,7 @@ public class GameControllerScript : MonoBehaviour
 				currentTime = startTime;
 				lastCount = (int)currentTime;
 				currentCount = (int)currentTime;
+				countText = currentCount.ToString ();
 				CurrentGameState = GAMESTATES.COUNTDOWN;
 				PlaySFX (SFXCountdown, 0.7f);
 		}
