@@ -117,8 +117,8 @@ public static class Player
 		foreach (GameObject shown in Engine.scene) {
 			foreach (Component c in shown.components) {
 				Color? color = c is Renderer r && r.enabled && !(r is LineRenderer) ? r.material.color : (c as ParticleSystem)?.startColor;
-				Vector3 pixel = UnityEngine.Camera.main.WorldToScreenPoint (shown.transform.position);
 				if (color != null) {
+					Vector3 pixel = UnityEngine.Camera.main.WorldToScreenPoint (shown.transform.position);
 					lines.Add ($"shown {shown.name} {color} at ({pixel.x:F0}, {pixel.y:F0})");
 				}
 			}
