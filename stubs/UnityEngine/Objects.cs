@@ -78,7 +78,7 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 
-		public Transform transform => gameObject.GetComponent<Transform> ();
+		public Transform transform => gameObject.transform;
 
 		public T GetComponent<T> () where T : Component
 		{
