@@ -107,7 +107,7 @@ public class AstoridScript : MonoBehaviour
 						// so at z = 3 the colour is halved.
 						Color c = baseColor * Mathf.Clamp (1 - (transform.position.z - 2) * 0.5f, 0, 1);
 						transform.GetComponent<Renderer> ().material.color = c;
-						lineRendere.SetColors (c, c);
+						lineRendere.SetColors (c * 0.25f, c * 0.25f);
 				}
 		}
 		#endregion

@@ -74,7 +74,7 @@ public class GameControllerScript : MonoBehaviour
 				Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
 				Screen.orientation = ScreenOrientation.LandscapeLeft;
 
-				audioMenuRect = new Rect (0f, 0f, 200f, 100f);
+				audioMenuRect = new Rect (0f, 0f, Screen.height / 4f, Screen.height / 8f);
 
 				astorids = new AstoridScript[MAXIMUMASTORIDS];
 				for (int i = 0; i < astorids.Length; i++) {
@@ -218,7 +218,7 @@ public class GameControllerScript : MonoBehaviour
 										ParticleSystem temp = (ParticleSystem)Instantiate (explosionSystem);
 										temp.transform.position = astoridToBeClicked.transform.position;
 										temp.startColor = Colors.color [astoridToBeClicked.color];
-										Destroy (temp, 2);
+										Destroy (temp.gameObject, 2);
 					
 										// 20% chance to split into two new rocks with random
 										// colours, adding 5 seconds and 4 clicks.
@@ -249,7 +249,9 @@ public class GameControllerScript : MonoBehaviour
 								laser.GetComponent<Renderer> ().enabled = false;
 						if (levelTimer < 0) {
 								levelTimer = 0;
-								Die ();
+								// A click in this frame may already have ended the game on the time left.
+								if (CurrentGameState == GAMESTATES.PLAYING)
+										Die ();
 						}
 						break;
 				case GAMESTATES.DYING:

@@ -160,6 +160,7 @@ public class GameTests
 		Assert.InRange (Hud ("Score"), split ? 10 : rock.Points, split ? 99 : rock.Points);
 		Player.Wait (2.1f);
 		Assert.DoesNotContain ("Explosion(Clone)", Player.Show ());
+		Assert.DoesNotContain (Engine.scene, g => g.name == "Explosion(Clone)");
 	}
 
 	[Fact]
