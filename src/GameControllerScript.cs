@@ -71,7 +71,7 @@ public class GameControllerScript : MonoBehaviour
 				laser.GetComponent<Renderer> ().enabled = false;
 				laserDuration = 0.55f;
 				topScore = PlayerPrefs.GetInt ("topScore", 0);
-				Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+				Screen.sleepTimeout = SleepTimeout.NeverSleep;
 				Screen.orientation = ScreenOrientation.LandscapeLeft;
 
 				audioMenuRect = new Rect (0f, 0f, Screen.height / 4f, Screen.height / 8f);
