@@ -347,29 +347,28 @@ public class GameControllerScript : MonoBehaviour
 				// Text sizes follow the screen width, so the HUD scales with resolution.
 				int factor = (int)(GetComponent<Camera> ().pixelWidth / 40f);
 				int scoreFactor = (int)(GetComponent<Camera> ().pixelWidth / 100f);
-				string a;
 				// Pulses from 115 to 205 as two hex digits. This sets the blue channel of the
 				// colour strings below.
-				int b = (int)((Mathf.Sin (Time.time * 10) + 1) * 45f + 160f);
-				a = b.ToString ("x2");
+				int blue = (int)((Mathf.Sin (Time.time * 10) + 1) * 45f + 160f);
+				string blueHex = blue.ToString ("x2");
 				GUI.skin = guiSkin;
 				switch (CurrentGameState) {
 				case GAMESTATES.MENU:
 						GUI.skin.GetStyle ("Button").alignment = TextAnchor.MiddleCenter;
-						if (GUI.Button (new Rect (Screen.width / 2 - 240, GetComponent<Camera> ().pixelHeight / 2 - 100, 480, 200), "<size=" + factor * 4 + "><color=#4444" + a + "dd>Play</color></size>") || Input.GetKeyDown (KeyCode.Space)) {
+						if (GUI.Button (new Rect (Screen.width / 2 - 240, GetComponent<Camera> ().pixelHeight / 2 - 100, 480, 200), "<size=" + factor * 4 + "><color=#4444" + blueHex + "dd>Play</color></size>") || Input.GetKeyDown (KeyCode.Space)) {
 								CurrentGameState = GAMESTATES.STARTCOUNTDOWN;
 						}
 						break;
 				case GAMESTATES.COUNTDOWN:
 						GUI.skin.GetStyle ("Label").alignment = TextAnchor.MiddleCenter;
-						GUI.Label (new Rect (Screen.width / 2 - 240, Screen.height / 2 - 100, 480, 200), "<size=" + factor * 4 + "><color=#2222" + a + "dd>" + countText + "</color></size>");
+						GUI.Label (new Rect (Screen.width / 2 - 240, Screen.height / 2 - 100, 480, 200), "<size=" + factor * 4 + "><color=#2222" + blueHex + "dd>" + countText + "</color></size>");
 						break;
 				case GAMESTATES.PLAYING:
 						
 						break;
 				case GAMESTATES.DYING:
 						GUI.skin.GetStyle ("Label").alignment = TextAnchor.MiddleCenter;
-						GUI.Label (new Rect (Screen.width / 2 - 240, GetComponent<Camera> ().pixelHeight / 2 - 200, 480, 400), "<size=" + factor * 4 + "><color=#4444" + a + "dd>Game\nOver</color></size>");
+						GUI.Label (new Rect (Screen.width / 2 - 240, GetComponent<Camera> ().pixelHeight / 2 - 200, 480, 400), "<size=" + factor * 4 + "><color=#4444" + blueHex + "dd>Game\nOver</color></size>");
 						break;
 				case GAMESTATES.DEAD:
 						break;
