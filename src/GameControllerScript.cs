@@ -193,24 +193,24 @@ public class GameControllerScript : MonoBehaviour
 								clicks--;
 				
 								AstoridScript astoridToBeClicked = null;
-								float closestAstorid = float.MaxValue;
+								float closestDistance = float.MaxValue;
 				
 				
 								foreach (AstoridScript astorid in astorids) {
 										float distance = DistanceToLine (ray, astorid.transform.position);
 										// Chooses the active rock nearest the click ray. Inactive
 										// rocks are only compared, never selected.
-										if (astoridToBeClicked == null || closestAstorid > distance) {
+										if (astoridToBeClicked == null || closestDistance > distance) {
 												if (astorid.IsActive ()) {
 														astoridToBeClicked = astorid;
-														closestAstorid = distance;
+														closestDistance = distance;
 												}
 										}
 								}
 				
 								// A hit needs a distance under HANDICAP and the colour being asked
 								// for. A miss still costs the click taken above.
-								if (closestAstorid < HANDICAP && astoridToBeClicked.color == currentColor) {
+								if (closestDistance < HANDICAP && astoridToBeClicked.color == currentColor) {
 										laser.SetPosition (1, astoridToBeClicked.transform.position);
 										astoridToBeClicked.DeActivate ();
 										score += astoridToBeClicked.Points;
