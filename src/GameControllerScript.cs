@@ -267,9 +267,9 @@ public class GameControllerScript : MonoBehaviour
 		void splitAstorid (AstoridScript astorid)
 		{
 				// Can return fewer than two rocks when the pool is almost full.
-				List<AstoridScript> astorids = GetInactiveAstorids (2);
+				List<AstoridScript> newAstorids = GetInactiveAstorids (2);
 				
-				foreach (AstoridScript temp in astorids) {
+				foreach (AstoridScript temp in newAstorids) {
 						temp.Activate ();
 						temp.transform.position = astorid.transform.position;
 						temp.Velocity = new Vector3 (UnityEngine.Random.Range (-0.1f, 0.1f), UnityEngine.Random.Range (-0.1f, 0.1f), UnityEngine.Random.Range (-0.1f, 0.1f));
